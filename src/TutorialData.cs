@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// チュートリアルデータ
+/// </summary>
+public class TutorialData
+{
+}
