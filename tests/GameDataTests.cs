@@ -15,18 +15,9 @@ public class GameDataTests
 {
     readonly List<string> events = new List<string>();
 
-    /// <summary>
-    /// A GameData loaded from a save of these int prefs, for example "PP_LEVEL=6".
-    /// </summary>
     GameData Load(params string[] prefs)
     {
-        PlayerPrefs.DeleteAll();
-        foreach (var pref in prefs.Select(p => p.Split('=')))
-        {
-            PlayerPrefs.SetInt(pref[0], int.Parse(pref[1]));
-        }
-        PlayerPrefs.Save();
-
+        Game.Save(prefs);
         GameData.Restart();
         var data = GameData.Instance;
         data.OnUpdateScore += score => events.Add("score " + score);
