@@ -40,16 +40,16 @@ public class GameData
     public int LevelUpCount { get; private set; }
 
     /// <summary>
-    /// Loads saved state, places points and restores hearts for the time since the last save, then
-    /// restarts the heart timer at a full 180 seconds.
+    /// Starts the heart timer at a full 180 seconds, then loads saved state, places points and
+    /// restores hearts for the time since the last save.
     /// </summary>
     public GameData()
     {
         // Diary page 0 is unlocked on every start, so the diary always has at least one entry.
         PlayerPrefs.SetInt("PP_LEVEL_0", 1);
         PlayerPrefs.Save();
-        this.LoadData();
         this.LoveItemRecoverTime = 180.0f;
+        this.LoadData();
     }
 
     public static GameData Instance

@@ -89,7 +89,8 @@ public class GameDataTests
     {
         Load("PP_POINT_COUNT=1", "PP_LOVE_COUNT=1");
         Assert.Equal(6, Reload(23).Points.Count(p => p != null));
-        Assert.Equal(2, GameData.Instance.LoveItem);
+        Assert.Equal(1, GameData.Instance.LoveItem);
+        Assert.Equal(157, GameData.Instance.LoveItemRecoverTime);
 
         Assert.Equal(8, Reload(400).Points.Count(p => p != null));
         Assert.Equal(3, GameData.Instance.LoveItem);

@@ -254,7 +254,7 @@ public class JobTests
     }
 
     [Fact]
-    public void PauseAndQuitSaveAndTheNextStartPlacesItemsAndGivesHeartsForTheTimeAway()
+    public void PauseAndQuitSaveAndTheNextStartPlacesItemsAndCountsTheTimeAwayTowardTheNextHeart()
     {
         Game.Play("PP_LOVE_COUNT=1");
         Player.Step(1);
@@ -272,7 +272,8 @@ public class JobTests
         Game.Click("Button_Screen");
         Player.Step(0.1f);
         Assert.Equal(8, Game.Items.Length);
-        Assert.Equal("heart_2", Game.Shown<Image>("LoveNumber").sprite.name);
+        Assert.Equal("heart_1", Game.Shown<Image>("LoveNumber").sprite.name);
+        Assert.Equal("Next heart in 150s", Game.Text("LoveRecoverTime"));
     }
 
     [Fact]
