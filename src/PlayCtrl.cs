@@ -113,6 +113,12 @@ public class PlayCtrl : BaseCtrl
         var gdData = GameData.Instance;
         gdData.OnUpdateScore -= Data_OnUpdateScore;
         gdData.OnLevelUp -= GameData_Instance_OnLevelUp;
+        gdData.OnSelectEnding -= Data_OnSelectEnding;
+        gdData.OnGameClear -= GameData_OnGameClear;
+        gdData.OnDisplayAd -= GameData_OnDisplayAd;
+
+        // OnActive starts the repeating reposition again.
+        CancelInvoke();
     }
 
     void OnDestroy()

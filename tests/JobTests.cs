@@ -129,9 +129,12 @@ public class JobTests
     public void LevelSevenOpensTheEndingChoiceWhichIsRecordedAndPlayedAsALevelUp()
     {
         Game.Play("PP_LEVEL=6", "PP_TOTAL_SCORE=240");
+        ViewManager.Instance.LoadView("Title");
+        Game.Click("Button_Screen");
         Game.Click("Button_Love");
         Assert.Equal("Ending", Game.Front);
         Game.Click("Button_Ending2");
+        Assert.Equal(1, Game.Printed("log: Select ending"));
         Assert.Equal(8, PlayerPrefs.GetInt("PP_LEVEL"));
         Assert.Equal(1, PlayerPrefs.GetInt("PP_LEVEL_8"));
         Player.Step(7);
