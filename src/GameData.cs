@@ -97,7 +97,7 @@ public class GameData
 
         // Each pass uses up one 180 second step of the elapsed time, so a long absence is capped
         // by the 3 heart limit rather than looping past it.
-        for (; time > 0;)
+        while (time > 0)
         {
             this.LoveItemRecoverTime -= time;
             if (this.LoveItemRecoverTime <= 0.0f)
@@ -134,8 +134,7 @@ public class GameData
                 this.pointCatchCount++;
 
                 // スコアを追加
-                int addScore = 5;
-                this.AddScore(addScore);
+                this.AddScore(5);
                 break;
             }
         }
@@ -238,8 +237,8 @@ public class GameData
     }
 
     /// <summary>
-    /// Ticks are 100 ns units, so dividing by 10,000,000 gives whole seconds. With no stamp saved
-    /// yet, the result is 0.
+    /// Ticks are 100 ns units, so dividing by TicksPerSecond gives whole seconds. With no stamp
+    /// saved yet, the result is 0.
     /// </summary>
     private long CalcProcessSecondsFromLast()
     {
@@ -249,7 +248,7 @@ public class GameData
         {
             long lastTicks = long.Parse(ticks);
             seconds = System.DateTime.UtcNow.Ticks - lastTicks;
-            seconds /= 10000000;
+            seconds /= System.TimeSpan.TicksPerSecond;
         }
         return seconds;
     }
@@ -365,7 +364,7 @@ public class PointData
     {
         // Ids come from one static counter starting at 1, so they are unique across all points in
         // a run.
-        this.Id = incrementedId = incrementedId + 1;
+        this.Id = ++incrementedId;
         // The start position lies within ±250 horizontally and ±300 vertically.
         this.Position = new Vector2(
             Random.Range(-1.0f, 1.0f) * AREA_WIDTH,
