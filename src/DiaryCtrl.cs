@@ -84,7 +84,7 @@ public class DiaryCtrl : BaseCtrl
 
         // Progress is level ups out of 7. For example, 3 gives 42% after flooring, and it is
         // capped at 100%.
-        var progress = ((float)GameData.Instance.LevelUpCount / 7.0f) * 100.0f;
+        var progress = (GameData.Instance.LevelUpCount / 7.0f) * 100.0f;
 
         var progressText = this.GetBindingObject<Text>("EvolutionProgress");
         progressText.text = string.Format("{0} {1}%", Localization.Get("EVOLVE"), Mathf.Min(100, Mathf.FloorToInt(progress)));

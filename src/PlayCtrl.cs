@@ -318,8 +318,8 @@ public class PlayCtrl : BaseCtrl
     {
         var gd = GameData.Instance;
         scoreText.text = string.Format("{0} / {1}", gd.TotalScore, gd.TargetScore);
-        // The float casts keep the ratio fractional: 30 / 120 gives 0.25, not 0.
-        expImage.fillAmount = (float)gd.TotalScore / (float)gd.TargetScore;
+        // The float cast keeps the ratio fractional: 30 / 120 gives 0.25, not 0.
+        expImage.fillAmount = (float)gd.TotalScore / gd.TargetScore;
     }
 
     void ShowScrollScenario(string filename, bool isOpening, string bgFilename, string bgmFilename = null)

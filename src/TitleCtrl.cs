@@ -69,7 +69,7 @@ public class TitleCtrl : BaseCtrl
     {
         var lang = GetButtonObject("Lang");
         var text = lang.GetComponentInChildren<Text>();
-        text.text = Localization.CurrentLanguage.ToString();
+        text.text = Localization.CurrentLanguage;
     }
 
     IEnumerator StartRestart()
