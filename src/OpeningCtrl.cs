@@ -7,7 +7,7 @@ public class OpeningCtrl : BaseCtrl
 {
     private Text content;
     private bool scrolling;
-    private float viewportHeight;
+    private float scrollPosition;
     private float contentHeight;
     private bool isOpening;
 
@@ -43,11 +43,11 @@ public class OpeningCtrl : BaseCtrl
 
         // Text scrolls up at 128 units per second, starting one viewport height below, until its
         // position reaches the text height.
-        this.viewportHeight += Time.deltaTime * 128.0f;
-        this.content.rectTransform.anchoredPosition = new Vector2(0, viewportHeight);
+        this.scrollPosition += Time.deltaTime * 128.0f;
+        this.content.rectTransform.anchoredPosition = new Vector2(0, scrollPosition);
 
         this.contentHeight = this.content.rectTransform.rect.height;
-        if (this.viewportHeight >= this.contentHeight)
+        if (this.scrollPosition >= this.contentHeight)
         {
             this.scrolling = false;
             // scrolling is cleared first so Update starts the finish coroutine only once.
@@ -60,10 +60,10 @@ public class OpeningCtrl : BaseCtrl
         var path = string.Format("{0}/{1}", Localization.ResourcePath, filename);
         var textAsset = Resources.Load<TextAsset>(path);
         var parser = new ScenarioParser(textAsset.text);
-        viewportHeight = -GetBindingObject<RectTransform>("Viewport").rect.height;
+        scrollPosition = -GetBindingObject<RectTransform>("Viewport").rect.height;
         this.content = this.GetBindingObject<Text>("Content");
         this.content.text = parser.Content;
-        this.content.rectTransform.anchoredPosition = new Vector2(0, viewportHeight);
+        this.content.rectTransform.anchoredPosition = new Vector2(0, scrollPosition);
 
         // オープニングはこれ以上見れないのでアセットを破棄
         Resources.UnloadAsset(textAsset);

@@ -499,7 +499,7 @@ public class PlayCtrl : BaseCtrl
         EndTutorial();
     }
 
-    void Data_OnSelectEnding(int arg0)
+    void Data_OnSelectEnding(int newLevel)
     {
         Debug.Log("Select ending");
 
