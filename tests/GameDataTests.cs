@@ -8,7 +8,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The rules of GameData that the jobs rest on, through GameData as PlayCtrl uses it: its events
+/// The rules of GameData that play rests on, through GameData as PlayCtrl uses it: its events
 /// subscribed first.
 /// </summary>
 public class GameDataTests

@@ -5,9 +5,9 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// One test a job of the game, played as the host plays it, then the branches the jobs rest on.
+/// The game played as the console host plays it, screen by screen, then the branches it rests on.
 /// </summary>
-public class JobTests
+public class GameTests
 {
     [Fact]
     public void StartShowsTheTitleWithItsLanguage()
