@@ -263,10 +263,9 @@ public class GameTests
         Player.Step(1);
         Player.Send("OnApplicationPause", true);
         Assert.Equal(1, PlayerPrefs.GetInt("PP_POINT_COUNT"));
-        var position = Game.Items[0].transform.localPosition;
         Player.Send("OnApplicationPause", false);
         Player.Step(2.5f);
-        Assert.NotEqual(position, Game.Items[0].transform.localPosition);
+        Assert.Equal(2, Game.Items.Length);
 
         Player.Send("OnApplicationQuit");
         PlayerPrefs.SetString("PP_TICKS", DateTime.UtcNow.AddSeconds(-30).Ticks.ToString());
