@@ -69,14 +69,14 @@ public class GameTests
     public void ItemsAppearEveryFiveSecondsAndMoveAndTheTutorialPointsAtOne()
     {
         Game.Play();
-        var item = Game.Items[0].transform;
-        var first = item.localPosition;
+        var point = Game.Items[0].transform;
+        var first = point.localPosition;
         Player.Step(7);
-        var second = item.localPosition;
+        var second = point.localPosition;
         Player.Step(5);
         Assert.Equal(3, Game.Items.Length);
         // A move is random and zero about once in a hundred, so two moves are looked at.
-        Assert.False(first.Equals(second) && second.Equals(item.localPosition), "the item did not move");
+        Assert.False(first.Equals(second) && second.Equals(point.localPosition), "the item did not move");
         Assert.NotEqual(Vector3.zero, Game.Shown<Transform>("Character").localPosition);
         Assert.Single(Game.Items, item => item.transform.Find("Arrow").gameObject.activeSelf);
     }
